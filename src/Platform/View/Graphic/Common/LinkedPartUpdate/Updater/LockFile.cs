@@ -1,0 +1,57 @@
+using System;
+using System.Text;
+using System.IO;
+using Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate;
+using Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper;
+
+namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
+{
+    class LockFile
+    {
+        static string lockFileName = "LinkedPartUpdateLockFile.lock";
+        string lockFilePath;
+        System.IO.FileStream lockFile;
+        int myPid, beReadPid;
+
+        public LockFile(String linkedPartFolder)
+        {
+            lockFilePath = linkedPartFolder + @"\" + LockFile.lockFileName;
+            System.Diagnostics.Process me = System.Diagnostics.Process.GetCurrentProcess();
+            myPid = me.Id;
+        }
+
+        public void Lock()
+        {
+            try
+            {
+                lockFile = System.IO.File.Open(lockFilePath, FileMode.Create, FileAccess.ReadWrite);
+                byte[] rbf = new byte[4];
+                lockFile.Read(rbf, 0, sizeof(int));
+                beReadPid = BitConverter.ToInt32(rbf,0);
+                rbf.Initialize();
+
+                rbf = BitConverter.GetBytes(myPid);
+                lockFile.Write(rbf, 0, sizeof(int));
+            }catch(Exception e){
+                if (lockFile != null)
+                {
+                    lockFile.Close();
+                }
+                CollisionException ce = new CollisionException(Resources.LphCollisionExceptionMsg, e);
+                throw ce;
+            }
+        }
+
+        public void Unlock()
+        {
+            if (lockFile != null) { 
+                lockFile.Close();
+            }
+        }
+
+        public Boolean IsSamePreviousUser()
+        {
+            return (myPid == beReadPid);
+        }
+    }
+}
