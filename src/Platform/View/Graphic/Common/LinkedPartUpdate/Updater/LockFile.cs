@@ -32,7 +32,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
 
                 rbf = BitConverter.GetBytes(myPid);
                 lockFile.Write(rbf, 0, sizeof(int));
-            }catch(Exception e){
+            }catch(System.Exception e){
                 if (lockFile != null)
                 {
                     lockFile.Close();
