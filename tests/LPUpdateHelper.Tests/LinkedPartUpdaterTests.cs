@@ -80,6 +80,25 @@ namespace LPUpdateHelper.Tests
         }
 
         [Fact]
+        public void ALockFindsThePidThatThePreviousLockOfTheFolderLeft()
+        {
+            using (EdfFolder folder = new EdfFolder())
+            {
+                int otherPid = System.Diagnostics.Process.GetCurrentProcess().Id + 1;
+                System.IO.File.WriteAllBytes(folder.Path + @"\LinkedPartUpdateLockFile.lock", BitConverter.GetBytes(otherPid));
+                LockFile first = new LockFile(folder.Path);
+                first.Lock();
+                first.Unlock();
+                LockFile second = new LockFile(folder.Path);
+                second.Lock();
+                second.Unlock();
+
+                Assert.False(first.IsSamePreviousUser());
+                Assert.True(second.IsSamePreviousUser());
+            }
+        }
+
+        [Fact]
         public void CyclicReferencesAreReportedWhileUpdatingAndRefusedWhenValidating()
         {
             using (EdfFolder folder = new EdfFolder())

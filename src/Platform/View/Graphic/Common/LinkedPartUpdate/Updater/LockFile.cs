@@ -24,11 +24,12 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         {
             try
             {
-                lockFile = System.IO.File.Open(lockFilePath, FileMode.Create, FileAccess.ReadWrite);
+                lockFile = System.IO.File.Open(lockFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 byte[] rbf = new byte[4];
                 lockFile.Read(rbf, 0, sizeof(int));
                 beReadPid = BitConverter.ToInt32(rbf,0);
                 rbf.Initialize();
+                lockFile.Seek(0, SeekOrigin.Begin);
 
                 rbf = BitConverter.GetBytes(myPid);
                 lockFile.Write(rbf, 0, sizeof(int));
