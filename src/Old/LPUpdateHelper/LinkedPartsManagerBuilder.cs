@@ -11,7 +11,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
     {
         #region Member variables
 
-        IDictionary<string, GRElement> bigBook = new Dictionary<string, GRElement>(500);
+        IDictionary<string, GRElement> elementTable = new Dictionary<string, GRElement>(500);
 
         GRElement mngTop;
 
@@ -80,12 +80,12 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         /// </summary>
         public void ClearManagementInformation()
         {
-            foreach (GRElement elm in this.bigBook.Values)
+            foreach (GRElement elm in this.elementTable.Values)
             {
                 elm.Children.Clear();
                 elm.Parents.Clear();
             }
-            this.bigBook.Clear();
+            this.elementTable.Clear();
         }
 
         private GRElement GetTrueGRElement(GRElement aGRElem)
@@ -94,7 +94,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
             if (element == null)
             {
                 element = new GRElement(aGRElem.Name, aGRElem.ElmType, aGRElem.IsUpdateRequired);
-                this.bigBook[aGRElem.Name.ToUpper()] = element;
+                this.elementTable[aGRElem.Name.ToUpper()] = element;
             }
 
             return element;
@@ -110,7 +110,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
             string upperLinkedPartName = lpName.ToUpper();
             GRElement element = null;
 
-            if (!this.bigBook.TryGetValue(upperLinkedPartName, out element))
+            if (!this.elementTable.TryGetValue(upperLinkedPartName, out element))
             {
                 Logger.Instance.Trace("linked part not found: " + lpName);
             }
@@ -134,7 +134,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         public void ClearAllUpdateRequiredFlags()
         {
             GRElement temp;
-            foreach (KeyValuePair<string, GRElement> ele in bigBook)
+            foreach (KeyValuePair<string, GRElement> ele in elementTable)
             {
                 temp = ele.Value;
                 temp.IsUpdateRequired = false;
@@ -197,7 +197,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         {
             IList<GRElement> linkedParts = new List<GRElement>();
 
-            foreach (GRElement gre in this.bigBook.Values)
+            foreach (GRElement gre in this.elementTable.Values)
             {
                 if (gre.ElmType == ElementType.LinkPart)
                 {

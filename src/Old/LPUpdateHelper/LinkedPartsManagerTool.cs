@@ -64,10 +64,10 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
             {
                 // 同名LPが存在する場合、IsUpdateRequired情報は保持しておく。
                 // またuniqueでもない場合は、削除対象と見做す
-                string paddedEleName = ele.Name.ToUpper();
-                if (!this.topLevelLinkedPartsTable.ContainsKey(paddedEleName))
+                string upperEleName = ele.Name.ToUpper();
+                if (!this.topLevelLinkedPartsTable.ContainsKey(upperEleName))
                 {
-                    this.topLevelLinkedPartsTable[paddedEleName] = ele;
+                    this.topLevelLinkedPartsTable[upperEleName] = ele;
                     if (ele.IsUpdateRequired)
                     {
                         mngTop.IsUpdateRequired = true;
@@ -97,11 +97,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
                 this.CreateSubTree(ele);
 
                 // ツールではTOPはダミーインスタンスなのでAdd処理しない。
-                string paddedEleName = ele.Name.ToUpper();
+                string upperEleName = ele.Name.ToUpper();
                 GRElement treeInfo = null;
-                if (!this.topLevelLinkedPartsTable.TryGetValue(paddedEleName, out treeInfo))
+                if (!this.topLevelLinkedPartsTable.TryGetValue(upperEleName, out treeInfo))
                 {
-                    Logger.Instance.Trace("linked part not found: " + paddedEleName);
+                    Logger.Instance.Trace("linked part not found: " + upperEleName);
                 }
                 // 親がtopではない場合、TOPに登録済のLP情報があれば、Addする。
                 else if (parent != this.mngTop)
@@ -127,9 +127,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         /// <returns>Linked part instance.</returns>
         public GRElement GetLinkedPartTree(string lpName)
         {
-            string paddedlpName = lpName.ToUpper();
+            string upperLinkedPartName = lpName.ToUpper();
             GRElement target = null;
-            if (this.mngTop != null && !this.topLevelLinkedPartsTable.TryGetValue(paddedlpName, out target))
+            if (this.mngTop != null && !this.topLevelLinkedPartsTable.TryGetValue(upperLinkedPartName, out target))
             {
                 Logger.Instance.Trace("linked part not found: " + lpName);
             }
@@ -158,11 +158,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         /// <param name="isUpdateRequired">Flag that indicates whether update is required or not.</param>
         public void SetUpdateRequiredFlag(string lpName, bool isUpdateRequired)
         {
-            string paddedlpName = lpName.ToUpper();
+            string upperLinkedPartName = lpName.ToUpper();
             if (this.mngTop != null)
             {
                 GRElement target = null;
-                if (this.topLevelLinkedPartsTable.TryGetValue(paddedlpName, out target))
+                if (this.topLevelLinkedPartsTable.TryGetValue(upperLinkedPartName, out target))
                 {
                     target.IsUpdateRequired = isUpdateRequired;
                     SetUpdateRequiredFlag(target, isUpdateRequired);

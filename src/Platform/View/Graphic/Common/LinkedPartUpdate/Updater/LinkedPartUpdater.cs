@@ -58,48 +58,48 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         /// <returns>List of updated linkedparts</returns>
         public IList<Uri> UpdateAllParentLinkedParts(Uri aLinkedPartName)
         {
-            String alinkedPartName = System.IO.Path.GetFileNameWithoutExtension(aLinkedPartName.LocalPath);
+            String linkedPartName = System.IO.Path.GetFileNameWithoutExtension(aLinkedPartName.LocalPath);
             aWorker.Initialize();
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts Start of updating " + alinkedPartName);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts Start of updating " + linkedPartName);
             DateTime beforeStart = System.DateTime.Now;
 
             DateTime start = System.DateTime.Now;
 
             this.aWorker.SearchAllLinkedParts();
 
-            TimeSpan end = System.DateTime.Now - start;
+            TimeSpan elapsed = System.DateTime.Now - start;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for Searching: " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for Searching: " + elapsed.TotalMilliseconds);
 
             updatedLinkedParts.Clear();
             start = System.DateTime.Now;
 
             // Validating first
-            this.aWorker.ValidateLinkedPartChildren(alinkedPartName);
+            this.aWorker.ValidateLinkedPartChildren(linkedPartName);
 
-            this.aWorker.UpdateThisLinkedPart(alinkedPartName);
+            this.aWorker.UpdateThisLinkedPart(linkedPartName);
             
-            end = System.DateTime.Now - start;
+            elapsed = System.DateTime.Now - start;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateThisLinkedPart ( " + alinkedPartName + " ): " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateThisLinkedPart ( " + linkedPartName + " ): " + elapsed.TotalMilliseconds);
 
             start = System.DateTime.Now;
 
-            this.aWorker.UpdateParentLinkedPart(alinkedPartName);            
+            this.aWorker.UpdateParentLinkedPart(linkedPartName);            
             
-            end = System.DateTime.Now - start;
+            elapsed = System.DateTime.Now - start;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateParentLinkedPart ( " + alinkedPartName + " ): " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateParentLinkedPart ( " + linkedPartName + " ): " + elapsed.TotalMilliseconds);
 
             String pathofLp = String.Empty;
-            Util.Exists(linkedPartFolder, alinkedPartName, out pathofLp);
+            Util.Exists(linkedPartFolder, linkedPartName, out pathofLp);
             Uri aUri = new Uri(pathofLp);
             updatedLinkedParts.Remove(aUri);
 
-            end = System.DateTime.Now - beforeStart;
+            elapsed = System.DateTime.Now - beforeStart;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Total time taken for Updating ( " + alinkedPartName + " ): " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Total time taken for Updating ( " + linkedPartName + " ): " + elapsed.TotalMilliseconds);
 
             return updatedLinkedParts;
         }
@@ -116,11 +116,11 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
 
         public IList<Uri> UpdateAllParentLinkedParts(Uri aLinkedPartName, FeedbackProgress ReportProgress)
         {
-            String alinkedPartName = System.IO.Path.GetFileNameWithoutExtension(aLinkedPartName.LocalPath);
+            String linkedPartName = System.IO.Path.GetFileNameWithoutExtension(aLinkedPartName.LocalPath);
             ReportProgress(0, Resources.LphProgressInitializing);
             aWorker.Initialize();
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts Start of updating " + alinkedPartName);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts Start of updating " + linkedPartName);
             DateTime beforeStart = System.DateTime.Now;
 
             DateTime start = System.DateTime.Now;
@@ -129,42 +129,42 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
 
             this.aWorker.SearchAllLinkedParts();
 
-            TimeSpan end = System.DateTime.Now - start;
+            TimeSpan elapsed = System.DateTime.Now - start;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for Searching: " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for Searching: " + elapsed.TotalMilliseconds);
 
             updatedLinkedParts.Clear();
             start = System.DateTime.Now;
 
             ReportProgress(10, String.Format(Resources.LphProgressUpdating, aLinkedPartName.LocalPath));
 
-            this.aWorker.ValidateLinkedPartChildren(alinkedPartName);
+            this.aWorker.ValidateLinkedPartChildren(linkedPartName);
 
-            this.aWorker.UpdateThisLinkedPart(alinkedPartName);
+            this.aWorker.UpdateThisLinkedPart(linkedPartName);
 
-            end = System.DateTime.Now - start;
+            elapsed = System.DateTime.Now - start;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateThisLinkedPart ( " + alinkedPartName + " ): " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateThisLinkedPart ( " + linkedPartName + " ): " + elapsed.TotalMilliseconds);
 
             start = System.DateTime.Now;
 
             ReportProgress(30, Resources.LphProgressUpdatingParents);
 
-            this.aWorker.UpdateParentLinkedPart(alinkedPartName);
+            this.aWorker.UpdateParentLinkedPart(linkedPartName);
 
-            end = System.DateTime.Now - start;
+            elapsed = System.DateTime.Now - start;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateParentLinkedPart ( " + alinkedPartName + " ): " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Time taken for UpdateParentLinkedPart ( " + linkedPartName + " ): " + elapsed.TotalMilliseconds);
 
             ReportProgress(100, Resources.LphProgressDone);
             String pathofLp = String.Empty;
-            Util.Exists(linkedPartFolder, alinkedPartName, out pathofLp);
+            Util.Exists(linkedPartFolder, linkedPartName, out pathofLp);
             Uri aUri = new Uri(pathofLp);
             updatedLinkedParts.Remove(aUri);
 
-            end = System.DateTime.Now - beforeStart;
+            elapsed = System.DateTime.Now - beforeStart;
 
-            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Total time taken for Updating ( " + alinkedPartName + " ): " + end.TotalMilliseconds);
+            Logger.Instance.Trace("LinkedPartUpdater::UpdateAllParentLinkedParts, Total time taken for Updating ( " + linkedPartName + " ): " + elapsed.TotalMilliseconds);
 
 
             return updatedLinkedParts;

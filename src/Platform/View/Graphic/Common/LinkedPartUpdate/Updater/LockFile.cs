@@ -11,7 +11,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         static string lockFileName = "LinkedPartUpdateLockFile.lock";
         string lockFilePath;
         System.IO.FileStream lockFile;
-        int myPid, beReadPid;
+        int myPid, previousPid;
 
         public LockFile(String linkedPartFolder)
         {
@@ -25,14 +25,14 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
             try
             {
                 lockFile = System.IO.File.Open(lockFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                byte[] rbf = new byte[4];
-                lockFile.Read(rbf, 0, sizeof(int));
-                beReadPid = BitConverter.ToInt32(rbf,0);
-                rbf.Initialize();
+                byte[] buffer = new byte[4];
+                lockFile.Read(buffer, 0, sizeof(int));
+                previousPid = BitConverter.ToInt32(buffer,0);
+                buffer.Initialize();
                 lockFile.Seek(0, SeekOrigin.Begin);
 
-                rbf = BitConverter.GetBytes(myPid);
-                lockFile.Write(rbf, 0, sizeof(int));
+                buffer = BitConverter.GetBytes(myPid);
+                lockFile.Write(buffer, 0, sizeof(int));
             }catch(System.Exception e){
                 if (lockFile != null)
                 {
@@ -52,7 +52,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
 
         public Boolean IsSamePreviousUser()
         {
-            return (myPid == beReadPid);
+            return (myPid == previousPid);
         }
     }
 }
