@@ -11,7 +11,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
     /// <summary>
     /// Graphic Element.
     /// </summary>
-    public class GRElement : object, INotifyPropertyChanged
+    public class GRElement : INotifyPropertyChanged
     {
         /// <summary>
         /// Graphic element name.

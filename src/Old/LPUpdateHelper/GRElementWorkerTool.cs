@@ -248,7 +248,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
             List<bool> lpUpdateList;
             this.lpUpdateLib.RetrieveTopLevelLinkedParts(fullPath, out lpList, out lpUpdateList);
 
-            if (lpList != null && lpList != null)
+            if (lpList != null && lpUpdateList != null)
             {
                 for (int i = 0; i < lpList.Count; i++)
                 {

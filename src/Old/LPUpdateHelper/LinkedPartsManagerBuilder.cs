@@ -133,11 +133,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         /// </summary>
         public void ClearAllUpdateRequiredFlags()
         {
-            GRElement temp;
             foreach (KeyValuePair<string, GRElement> ele in elementTable)
             {
-                temp = ele.Value;
-                temp.IsUpdateRequired = false;
+                ele.Value.IsUpdateRequired = false;
             }
         }
 

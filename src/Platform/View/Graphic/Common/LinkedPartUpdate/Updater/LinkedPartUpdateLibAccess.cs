@@ -18,7 +18,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         {
             _lpQuery = LinkedPartUpdateFactory.GetLinkedPartQuery(lpFolderPath);
             _lpUpdate = LinkedPartUpdateFactory.GetLinkedPartUpdater(lpFolderPath);
-            this._lpUpdate.LinkedPartIconRefreshed += new Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate.LinkedPartIconRefreshedEventHandler(_lpUpdate_OnLPIconRefreshed);
+            this._lpUpdate.LinkedPartIconRefreshed += new LinkedPartIconRefreshedEventHandler(_lpUpdate_OnLPIconRefreshed);
             this.linkedPartDirectory = lpFolderPath;
             _lpUpdate.OnUpdateError += new LinkedPartErrHandler(OnLinkedPartError);
         }
@@ -77,9 +77,9 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
                 _lpUpdate.UpdateLinkedPart(aGRElem.Name);
                 aGRElem.IsUpdateRequired = false;
             }
-            catch (Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate.LinkedPartException exp)
+            catch (LinkedPartException exp)
             {
-                Welbetor.IA.iPCS.Platform.View.Graphic.Common.LinkedPartUpdate.Logger.Instance.Info(exp.Message, exp);
+                Logger.Instance.Info(exp.Message, exp);
                 throw;
             }
         }

@@ -16,8 +16,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
         public LockFile(String linkedPartFolder)
         {
             lockFilePath = linkedPartFolder + @"\" + LockFile.lockFileName;
-            System.Diagnostics.Process me = System.Diagnostics.Process.GetCurrentProcess();
-            myPid = me.Id;
+            myPid = System.Diagnostics.Process.GetCurrentProcess().Id;
         }
 
         public void Lock()
@@ -38,8 +37,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
                 {
                     lockFile.Close();
                 }
-                CollisionException ce = new CollisionException(Resources.LphCollisionExceptionMsg, e);
-                throw ce;
+                throw new CollisionException(Resources.LphCollisionExceptionMsg, e);
             }
         }
 
