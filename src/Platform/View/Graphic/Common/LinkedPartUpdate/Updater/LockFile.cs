@@ -24,7 +24,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
             try
             {
                 lockFile = System.IO.File.Open(lockFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-                byte[] buffer = new byte[4];
+                byte[] buffer = new byte[sizeof(int)];
                 lockFile.Read(buffer, 0, sizeof(int));
                 previousPid = BitConverter.ToInt32(buffer,0);
                 buffer.Initialize();

@@ -6,7 +6,7 @@ namespace Welbetor.IA.iPCS.Platform.View.Graphic.Common.LPUpdateHelper
     {
         public static uint GetCurrentTime()
         {
-            return (uint)((DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
+            return (uint)((DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds);
         }
     }
 }
